@@ -77,7 +77,7 @@ public class BoardMultiScript : MonoBehaviour {
 		}
 		tileHandler.playing = false;
 		//update round counter
-		Transform roundCounter = transform.Find("RoundCounter(Clone)");
+		Transform roundCounter = match.transform.Find("RoundCounter(Clone)");
 		if(roundCounter != null) {
 			if(owned) {
 				roundCounter.GetComponent<RoundCounter>().setLocal(round);

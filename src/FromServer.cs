@@ -48,6 +48,14 @@ public class FromServer : MonoBehaviour {
     }
 
     [RPC]
+    private void updateOpponentScore(int score, NetworkMessageInfo info) {
+        if (info.sender != server) {
+            return;
+        }
+        awayBoard.score.updateAwayScore(score);
+    }
+
+    [RPC]
     private void setOpponentName(string playerName, NetworkMessageInfo info) {
         if (info.sender != server) {
             return;
@@ -58,8 +66,8 @@ public class FromServer : MonoBehaviour {
         GetComponent<NetworkView>().RPC("freezeActions", RPCMode.Others, time);
     }
 
-    public void updateScore(int score) {
-        GetComponent<NetworkView>().RPC("updateOpponentScore", RPCMode.Others, score);
+    public void updateScore(NetworkPlayer player, int score) {
+        GetComponent<NetworkView>().RPC("updateOpponentScore", player, score);
     }
 
     public void sendName(string playerName) {

@@ -240,7 +240,7 @@ public class InteractiveTutorialScript : MonoBehaviour {
 			
 			if(highlights.childCount == 0)
 			{
-				enableTile(3, 7, 3);
+				enableTile(3, 7, 4);
 				itemHandler.hadItems[2] = 1;
 				itemHandler.updateCount(2, true);
 				

@@ -90,6 +90,7 @@ public class ItemHandlerScript : MonoBehaviour
 			}
 		}
 		useUpItem(visuals);
+		itemChosen = -1;
 	}
 
 	private void Update()
@@ -154,6 +155,9 @@ public class ItemHandlerScript : MonoBehaviour
 		if (itemType == -1)
 			return;
         Transform itemBar = transform.parent.Find("ItemBar(Clone)");
+        // The server's handlers have no item bar to show the count on.
+        if (itemBar == null)
+            return;
         Transform button = itemBar.GetComponent<ItemBarScript>().findButtonByItem(itemType);
         SpriteRenderer sRenderer = button.GetComponent<ItemIconScript>().count;
 		int hadItemCopy = hadItems[itemType];

@@ -57,6 +57,10 @@ public class MatchScript : MonoBehaviour {
 	public void initBoardChooser(){
 		if (localBoard.tileHandler.gameOver)
 			return;
+		if (!single && !gotBoardSeeds ()) {
+			Invoke ("initBoardChooser", 0.1f);
+			return;
+		}
 		if (!single) {
 			awayBoard.setColliders (false);
 			disconnectButton.setActive(false);
@@ -75,6 +79,7 @@ public class MatchScript : MonoBehaviour {
 			awayBoard.setColliders (true);
 			disconnectButton.setActive(true);
 		}
+		Random.seed = itemSeed;
 		localBoard.resetAndGenerate (seed);
 		Destroy (transform.Find ("BoardChooser(Clone)").gameObject);
 		localBoard.score.newBoard ();
@@ -257,6 +262,8 @@ public class MatchScript : MonoBehaviour {
 		GameObject timer = (GameObject) Instantiate (timerPrefab);
 		timer.transform.parent = transform;
 		timer.GetComponent<TimerScript>().startTimer(this);
+		GameObject roundCounter = (GameObject) Instantiate (roundCounterPrefab);
+		roundCounter.transform.parent = transform;
 	}
 	
 	private void initDecor(){

@@ -26,9 +26,11 @@ public class PeerInputHandler : MonoBehaviour {
 
         if (currentBoard.owner == boardPeer1.owner) {
             p2p.sendLMB(boardPeer2.owner, boardX, boardY);
+            toPeer.updateScore(boardPeer2.owner, currentBoard.score.getScore());
         }
         else if (currentBoard.owner == boardPeer2.owner) {
             p2p.sendLMB(boardPeer1.owner, boardX, boardY);
+            toPeer.updateScore(boardPeer1.owner, currentBoard.score.getScore());
         }
     }
 
@@ -90,9 +92,11 @@ public class PeerInputHandler : MonoBehaviour {
         tempItemHandler.useAwayItem(item, boardX, boardY, aux1, aux2, false);
         if (boardPeer1.owner == currentBoard.owner) {
             p2p.sendItemAction(boardPeer2.owner, item, boardX, boardY, aux1, aux2);
+            toPeer.updateScore(boardPeer2.owner, currentBoard.score.getScore());
         }
         else if (boardPeer2.owner == currentBoard.owner) {
             p2p.sendItemAction(boardPeer1.owner, item, boardX, boardY, aux1, aux2);
+            toPeer.updateScore(boardPeer1.owner, currentBoard.score.getScore());
         }
     }
 
@@ -114,8 +118,8 @@ public class PeerInputHandler : MonoBehaviour {
             else if (boardPeer2.owner == currentBoard.owner) {
                 p2p.chooseBoard(boardPeer1.owner, currentBoard.boardSeeds[id]);
             }
-            match.sendNewSeeds(currentBoard);
             currentBoard.resetAndGenerate(id);
+            match.sendNewSeeds(currentBoard);
         }
     }
 

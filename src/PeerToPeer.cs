@@ -49,6 +49,7 @@ public class PeerToPeer : MonoBehaviour {
         if (info.sender != server) {
             return;
         }
+        Random.seed = GetComponent<MatchScript>().itemSeed;
         awayBoard.resetAndGenerate(seed);
         localBoard.tileHandler.enemyMoved = true;
 

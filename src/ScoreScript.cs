@@ -8,7 +8,8 @@ public class ScoreScript : MonoBehaviour {
 	private ScoreVisuals visuals;
 	private bool addPoints = false;
 	private bool negativeScore = false;
-	public MatchScript match;
+	// MatchScript on a client, ServerMatch on the server: a score counts only in a match.
+	public MonoBehaviour match;
 	private int minesUncovered = 0, boardsCleared = 0, tilesManuallyUncovered = 0, tilesSelfUncovered = 0, pointsForBoardClears = 0, tilesTotalUncovered = 0, tilesUniqueUncovered = 0;
 	private int defaultFinishValue;
 

@@ -41,6 +41,7 @@ public class ServerBoard : MonoBehaviour {
                 tempScript.boardY = y;
                 tempScript.toPeer = match.toPeer;
                 tempScript.tileHandler = tileHandler;
+                tempScript.board = this;
                 tiles[y, x] = tempTile;
             }
         }
@@ -67,16 +68,19 @@ public class ServerBoard : MonoBehaviour {
 
     public void resetAndGenerate(int id) {
         choosingBoard = false;
+        Random.seed = match.itemSeed;
         generator.reset();
 
         tileHandler.setTilesToUncover();
         generator.generateItems();
         generator.generateWithOrigin(boardSeeds[id], false, true);
         tileHandler.resetBombCounter();
+        score.newBoard();
     }
 
     private void initScore(bool local) {
         score = gameObject.AddComponent<ScoreScript>();
+        score.match = match;
         score.setFinishValue(boardWidth, boardHeight, bombs);
     }
 }

@@ -9,6 +9,7 @@ public class ServerMain : MonoBehaviour {
 
     void Start () {
         Network.InitializeServer(2, 25037, false);
+        MasterServer.RegisterHost(gameName, "Dedicated server");
         GameObject tempObject = Instantiate(matchPrefab) as GameObject;
         match = tempObject.GetComponent<ServerMatch>();
         match.initGame();

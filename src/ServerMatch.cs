@@ -15,7 +15,7 @@ public class ServerMatch : MonoBehaviour {
     public SeedStorage seedStorage;
     private NetworkPlayer p1;
     private NetworkPlayer p2;
-    private int itemSeed;
+    public int itemSeed;
     private int roundsToPlay = 10;
     public Color ownColor = new Color(0, 0.7f, 0);
     public Color enemyColor = new Color(0.7f, 0, 0);
@@ -30,6 +30,7 @@ public class ServerMatch : MonoBehaviour {
         if (runTimer) {
             timePassed += Time.deltaTime;
             if (timePassed > matchTime) {
+                stopTimer();
                 timeUp(false);
             }
         }   
@@ -39,6 +40,7 @@ public class ServerMatch : MonoBehaviour {
         initBoards();
         initItemHandlers();
         GetComponent<PeerInputHandler>().init(boardPeer1, boardPeer2);
+        toServer.init(GetComponent<PeerInputHandler>());
     }
 
     public void startGame(NetworkPlayer p1, NetworkPlayer p2) {
@@ -86,7 +88,7 @@ public class ServerMatch : MonoBehaviour {
         boardObject = Instantiate(boardPrefab) as GameObject;
         boardObject.transform.parent = peer1Holder.transform;
         boardPeer2 = boardObject.GetComponent<ServerBoard>();
-        boardPeer2.init(false, this);
+        boardPeer2.init(true, this);
 
         itemObject = Instantiate(itemHandlerPrefab) as GameObject;
         itemHandler = itemObject.GetComponent<ItemHandlerScript>();

@@ -7,25 +7,12 @@
  */
 using UnityEngine;
 
-public class ServerTile : MonoBehaviour {
-    public bool bomb;
-    public bool item;
-    public bool flagged;
-    public bool smoked;
-    public bool pointsEarned;
-
-    public bool covered = true;
-    public bool owned = true;
-
-    public int boardX;
-    public int boardY;
-
-    public TileHandler tileHandler;
+public class ServerTile : TileScript {
     public FromServer toPeer;
 
-    public ServerBoard board;
+    public new ServerBoard board;
 
-	public void uncover() {
+	public override void uncover() {
         covered = false;
         int n = tileHandler.handleTile(boardX, boardY);
         // handleTile returns -1 only for a smoked cell, so the cover is put back and the clear
@@ -38,7 +25,7 @@ public class ServerTile : MonoBehaviour {
         board.checkClear();
 	}
 
-    public void onLMB() {
+    public override void onLMB() {
         if (tileHandler == null)
             return;
         if (tileHandler.itemHandler == null)
@@ -58,7 +45,7 @@ public class ServerTile : MonoBehaviour {
         uncover();
     }
 
-    public void onRMB() {
+    public override void onRMB() {
         bool hasHandled = checkItem(1);
         if (hasHandled)
             return;
@@ -69,7 +56,7 @@ public class ServerTile : MonoBehaviour {
         flag(false);
     }
 	
-    public void flag(bool remote) {
+    public override void flag(bool remote) {
         if (flagged) {
             tileHandler.increaseCounter();
         } else {
@@ -79,7 +66,7 @@ public class ServerTile : MonoBehaviour {
         flagged = !flagged;
     }
 	
-    public bool checkItem(int button) {
+    public override bool checkItem(int button) {
         if (tileHandler == null)
             return false;
         if (tileHandler.itemHandler == null)
@@ -107,7 +94,7 @@ public class ServerTile : MonoBehaviour {
         return false;
     }
 
-    public void remoteEvent(bool lmb) {
+    public override void remoteEvent(bool lmb) {
         if (lmb)
             uncover();
         else

@@ -124,8 +124,8 @@ public class TileHandler : MonoBehaviour {
 
         if (tile.bomb) {
             if (!spectating) {
-                if (match != null) {
-                    match.localBoard.score.uncoverMine();
+                if (score != null) {
+                    score.uncoverMine();
                 } else {
                     GameObject.Find("StatusText").GetComponent<GUIText>().text = "You lost";
                     playing = false;
@@ -167,7 +167,7 @@ public class TileHandler : MonoBehaviour {
 		// cascade on an owned cell starts and when it stops.
 		if (m == 0) {
             if (tile.owned) {
-                transform.parent.Find("LocalScore").GetComponent<ScoreScript>().startUncovering();
+                score.startUncovering();
             }
 
 			foreach(TileScript s in sur) {
@@ -176,7 +176,7 @@ public class TileHandler : MonoBehaviour {
 			}
 
             if (tile.owned) {
-                transform.parent.Find("LocalScore").GetComponent<ScoreScript>().stopUncovering();
+                score.stopUncovering();
             }
 		}
 		

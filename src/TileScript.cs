@@ -31,7 +31,7 @@ public class TileScript : MonoBehaviour {
 	/// covered is cleared before handleTile so that a flood fill started by a neighbour does not
 	/// uncover this tile again; a result of -1 (smoked) restores it.
 	/// </summary>
-	public void uncover() {
+	public virtual void uncover() {
         covered = false;
         int n = tileHandler.handleTile(boardX, boardY);
         if (n == -1) {
@@ -59,7 +59,7 @@ public class TileScript : MonoBehaviour {
         }
     }
 
-    public void onLMB() {
+    public virtual void onLMB() {
         if (tileHandler == null)
             return;
         if (tileHandler.itemHandler == null)
@@ -80,7 +80,7 @@ public class TileScript : MonoBehaviour {
         uncover();
     }
 
-    public void onRMB() {
+    public virtual void onRMB() {
         bool hasHandled = checkItem(1);
         if (hasHandled)
             return;
@@ -95,7 +95,7 @@ public class TileScript : MonoBehaviour {
     /// remote is true for a move that came from the peer, so it is shown on the board but not
     /// echoed back to the server.
     /// </summary>
-    public void flag(bool remote) {
+    public virtual void flag(bool remote) {
         if (flagged) {
             showCovered();
             tileHandler.increaseCounter();
@@ -111,26 +111,28 @@ public class TileScript : MonoBehaviour {
         flagged = !flagged;
     }
 	
-    public bool checkItem(int button) {
+    public virtual bool checkItem(int button) {
         if (tileHandler == null)
             return false;
         if (tileHandler.itemHandler == null)
             return false;
         if (!tileHandler.playing || smoked)
             return false;
+        // An item is aimed with the player's own handler, also at the opponent's tiles.
+        ItemHandlerScript itemHandler = owned ? tileHandler.itemHandler : tileHandler.match.localItemHandler;
 
         // A button value of -1 means hover: it neither uses nor cancels the item, it only updates
         // the target highlight. A chosen item always consumes the event by returning true.
         bool useItem = Input.GetMouseButtonDown(0) || button == 0;
         bool cancelItem = Input.GetMouseButtonDown(1) || button == 1;
 
-        if (tileHandler.itemHandler.itemChosen != -1) {
+        if (itemHandler.itemChosen != -1) {
             if (useItem) {
-                tileHandler.itemHandler.useItem(boardX, boardY, owned);
+                itemHandler.useItem(boardX, boardY, owned);
             } else if (cancelItem) {
-                tileHandler.itemHandler.cancelHighlight();
+                itemHandler.cancelHighlight();
             } else {
-                tileHandler.itemHandler.updateHighlight(this);
+                itemHandler.updateHighlight(this);
             }
 
             return true;
@@ -143,7 +145,7 @@ public class TileScript : MonoBehaviour {
         return false;
     }
 
-    public void remoteEvent(bool lmb) {
+    public virtual void remoteEvent(bool lmb) {
         if (lmb)
             uncover();
         else

@@ -126,7 +126,7 @@ public class WallPlacerScript : MonoBehaviour {
 				y1 = targetY;
 			}
 			for(int y=y1; y<=y2; y++){
-				TileScript tt = tiles[x1,y];
+				TileScript tt = tiles[y,x1];
 				tt.setBomb(true);
 			}
 		} else {
@@ -135,7 +135,7 @@ public class WallPlacerScript : MonoBehaviour {
 				x1=targetX;
 			}
 			for(int x=x1; x<=x2; x++){
-				TileScript tt = tiles[x,y1];
+				TileScript tt = tiles[y1,x];
 				tt.setBomb(true);
 			}
 		}

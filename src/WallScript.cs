@@ -32,7 +32,7 @@ public class WallScript : ItemClass
         startTile = tile;
         wallPlacer.GetComponent<WallPlacerScript>().startTile = startTile;
         wallPlacer.GetComponent<WallPlacerScript>().init(itemLogic.awayTH.tiles, itemLogic.awayTH.boardWidth, itemLogic.awayTH.boardHeight);
-        return true;
+        return false; //the second click places the wall and uses the item
     }
 
     public void setStartTile(TileScript tile)
