@@ -11,7 +11,7 @@ public class EightballScript : ItemClass
 
     public override void handleTileLogic(TileScript tile)
     {
-        TileScript[] surrounding = itemLogic.getSurrounding(tile.boardX, tile.boardY);
+        TileScript[] surrounding = tile.tileHandler.getSurrounding(tile.boardX, tile.boardY);
         foreach(TileScript t in surrounding)
         {
             if(!t.bomb && !t.item)
@@ -24,10 +24,10 @@ public class EightballScript : ItemClass
 
     public override void handleVisuals(TileScript tile)
     {
-        TileScript[] surrounding = itemLogic.getSurrounding(tile.boardX, tile.boardY);
+        TileScript[] surrounding = tile.tileHandler.getSurrounding(tile.boardX, tile.boardY);
         foreach(TileScript t in surrounding)
         {
-            if(!t.covered)
+            if(t.bomb && !t.flagged) //the logic has turned them into covered mines
             {
                 t.showCovered();
             }
@@ -36,10 +36,10 @@ public class EightballScript : ItemClass
 
     public void updateTileDigits(TileScript tile)
     {
-        TileScript[] surrounding = itemLogic.getSurrounding(tile.boardX, tile.boardY);
+        TileScript[] surrounding = tile.tileHandler.getSurrounding(tile.boardX, tile.boardY);
         foreach (TileScript T in surrounding) // updates neighbours of bombs
         {
-            TileScript[] surrounding2 = itemLogic.getSurrounding(T.boardX, T.boardY);
+            TileScript[] surrounding2 = T.tileHandler.getSurrounding(T.boardX, T.boardY);
             if (T.bomb)
             {
                 foreach (TileScript T2 in surrounding2) //updates neighbours of neighbours

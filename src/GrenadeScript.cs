@@ -91,7 +91,7 @@ public class GrenadeScript : ItemClass
             }
         }
         
-        itemHandler.tileHandler.exploder.explodeCross(tile.transform.position); //causes a cross type explosion
+        tile.tileHandler.exploder.explodeCross(tile.transform.position); //causes a cross type explosion
         if (debombed != null) //iterates through all debotmed mines and updates neighbouring numbers
         {
             for (int d = 0; d < debombed.Length; d ++)

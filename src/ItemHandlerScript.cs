@@ -73,7 +73,7 @@ public class ItemHandlerScript : MonoBehaviour
 		if (item == 3) {
 			((WallScript)heldItemScript).setStartTile(itemLogic.awayTH.tiles[aux2,aux1]);
 		} else if (item == 4) {
-			((SmokeGrenadeScript)heldItemScript).setTiles(itemLogic.awayTH, aux1, aux2);
+			((SmokeGrenadeScript)heldItemScript).setTiles(itemLogic.awayTH, boardX, boardY);
 		}
 		bool offensive = itemIsOffensive();
 		TileScript tile;
@@ -89,7 +89,7 @@ public class ItemHandlerScript : MonoBehaviour
 				((EightballScript)heldItemScript).updateTileDigits(tile);
 			}
 		}
-		useUpItem(visuals);
+		useUpItem(false); //the cooldown and the count are the user's, not shown here
 		itemChosen = -1;
 	}
 
@@ -155,8 +155,9 @@ public class ItemHandlerScript : MonoBehaviour
 		if (itemType == -1)
 			return;
         Transform itemBar = transform.parent.Find("ItemBar(Clone)");
-        // The server's handlers have no item bar to show the count on.
-        if (itemBar == null)
+        // The bar shows the player's own counts: the server has no bar, and the opponent's
+        // mirror handler (on the spectated board) is not shown.
+        if (itemBar == null || tileHandler.spectating)
             return;
         Transform button = itemBar.GetComponent<ItemBarScript>().findButtonByItem(itemType);
         SpriteRenderer sRenderer = button.GetComponent<ItemIconScript>().count;

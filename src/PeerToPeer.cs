@@ -53,11 +53,11 @@ public class PeerToPeer : MonoBehaviour {
         awayBoard.resetAndGenerate(seed);
         localBoard.tileHandler.enemyMoved = true;
 
-        Transform awayRadar = itemHandler.transform.Find("AwayRadar1");
+        Transform awayRadar = awayBoard.tileHandler.itemHandler.transform.Find("AwayRadar1");
         int i = 2;
         while (awayRadar != null) {
             Destroy(awayRadar.gameObject);
-            awayRadar = itemHandler.transform.Find("AwayRadar" + i);
+            awayRadar = awayBoard.tileHandler.itemHandler.transform.Find("AwayRadar" + i);
             i++;
         }
         Transform itemDisabled = transform.Find("EnemyObjects").Find("GraphicalElements").Find("Effects");

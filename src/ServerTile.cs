@@ -100,4 +100,8 @@ public class ServerTile : TileScript {
         else
             flag(true);
     }
+
+    // Called by name through Invoke after a mine: the server leaves no burn mark.
+    private void burn() {
+    }
 }

@@ -57,13 +57,13 @@ public class SmokeGrenadeScript : ItemClass
     {
         GameObject newSmokeP2 = Instantiate(smokeP2Prefab) as GameObject;
         newSmokeP2.transform.parent = transform.parent;
-        newSmokeP2.transform.position = itemLogic.localTH.tiles[tile.boardY, tile.boardX].transform.position;
-        newSmokeP2.GetComponent<SmokeScript>().init(itemLogic.localTH, tile.boardX, tile.boardY);
+        newSmokeP2.transform.position = tile.tileHandler.tiles[tile.boardY, tile.boardX].transform.position;
+        newSmokeP2.GetComponent<SmokeScript>().init(tile.tileHandler, tile.boardX, tile.boardY);
     }
 
     public override void finalizeLocalUse(TileScript tile)
     {
-        itemHandler.finalizeItem(4, tile.boardX, tile.boardY, mineX, mineY);
+        itemHandler.finalizeItem(4, smokeDeployer.posX, smokeDeployer.posY, mineX, mineY);
     }
 
     /*---Cancel---*/

@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -6,6 +7,10 @@ using Xunit;
 
 /// <summary>Runs the programs' scenes on the simulated clock and reads them back.</summary>
 static class Play {
+    static Play() {
+        System.Environment.SetEnvironmentVariable("UNITY_MASTER_SERVER_DIR", System.IO.Path.Combine(System.IO.Path.GetTempPath(), "minefield-tests-" + System.Guid.NewGuid().ToString("N")));
+    }
+
     public static void Menu(int seed = 1) {
         PlayerLoop.Reset();
         Random.seed = seed;
@@ -32,6 +37,30 @@ static class Play {
         Do("click Single");
         Do("click BoardChoice(Clone)");
         return Match();
+    }
+
+    public static readonly NetworkPlayer server = new NetworkPlayer(0);
+
+    /// <summary>Delivers an RPC from the server to a script, as the network does.</summary>
+    public static void FromServer(MonoBehaviour target, string rpc, params object[] args) {
+        var info = new NetworkMessageInfo { sender = server, networkView = target.GetComponent<NetworkView>() };
+        target.GetType().GetMethod(rpc, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(target, args.Concat(new object[] { info }).ToArray());
+    }
+
+    /// <summary>A multiplayer match as the server starts it, the first board chosen, and the
+    /// opponent's board chosen with seed opponentSeed.</summary>
+    public static MatchScript Multi(int seed = 1, int opponentSeed = 1234) {
+        Menu(seed);
+        Do("click Multi");
+        Do("click Connect");
+        MatchScript match = Match();
+        FromServer(match.GetComponent<FromServer>(), "initPeerRPC", 4242);
+        FromServer(match.GetComponent<FromServer>(), "receiveBoardSeeds", 11, 22, 33, 44);
+        Do("wait 0.2");
+        Do("click BoardChoice(Clone)");
+        FromServer(match.GetComponent<PeerToPeer>(), "boardChosen", opponentSeed);
+        Do("wait 0.1");
+        return match;
     }
 
     public static string[] Errors() {

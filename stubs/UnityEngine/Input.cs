@@ -16,9 +16,12 @@ namespace UnityEngine {
         internal static readonly bool[] buttonsDown = new bool[3];
         internal static readonly HashSet<string> keysHeld = new HashSet<string>();
 
-        /// <summary>The button is pressed in the next frame.</summary>
+        internal static int pendingButton = -1;
+
+        /// <summary>The button is pressed in the frame after the next: a mouse first comes over
+        /// what it clicks.</summary>
         public static void PressMouseButton(int button) {
-            buttonsDown[button] = true;
+            pendingButton = button;
         }
 
         /// <summary>The key ("escape", "1", ...) is held in the next frame.</summary>
@@ -29,6 +32,9 @@ namespace UnityEngine {
         internal static void EndFrame() {
             System.Array.Clear(buttonsDown, 0, buttonsDown.Length);
             keysHeld.Clear();
+            if (pendingButton >= 0)
+                buttonsDown[pendingButton] = true;
+            pendingButton = -1;
         }
 
         public static bool GetMouseButtonDown(int button) {

@@ -46,6 +46,7 @@ namespace UnityEngine {
             Time.time = 0;
             Time.deltaTime = 0;
             mouseOver = null;
+            Input.pendingButton = -1;
             Input.EndFrame();
             Input.mouseWorldPosition = new Vector2(-100, -100);
         }

@@ -1,8 +1,8 @@
 /*
  * Stand-in for Unity's renderer and input devices: a text screen and typed commands. The screen
  * shows the visible texts, every grid of clickable tiles (sibling objects with a sprite and a
- * BoxCollider2D, drawn by their sprites' names, lettered A, B, ...), the other visible sprites by
- * position, and the clickable objects. Commands:
+ * BoxCollider2D filling a lattice, drawn by their sprites' names, lettered A, B, ...), the other
+ * visible sprites by position ("A 3,4" on a tile of grid A), and the clickable objects. Commands:
  *   click NAME | click GRID ROW COL    left click on an object or a tile (rclick: right click)
  *   hover NAME | hover GRID ROW COL    move the mouse there
  *   key K                              press a key for one frame (escape, 1, 2, ...)
@@ -140,14 +140,12 @@ namespace UnityEngine {
             int row, col;
             if (words.Length >= 3 && int.TryParse(words[words.Length - 2], out row) && int.TryParse(words[words.Length - 1], out col)) {
                 string which = string.Join(" ", words.Take(words.Length - 2));
-                foreach (Grid g in Grids(PlayerLoop.Live(true)))
-                    if (g.letter == which || g.label.Contains(which)) {
-                        if (row < 0 || col < 0 || row >= g.cells.GetLength(0) || col >= g.cells.GetLength(1) || g.cells[row, col] == null)
-                            return false;
-                        point = g.cells[row, col].position;
-                        return true;
-                    }
-                return false;
+                List<Grid> grids = Grids(PlayerLoop.Live(true));
+                Grid g = grids.FirstOrDefault(x => x.letter == which) ?? grids.FirstOrDefault(x => x.label.Contains(which));
+                if (g == null || row < 0 || col < 0 || row >= g.cells.GetLength(0) || col >= g.cells.GetLength(1) || g.cells[row, col] == null)
+                    return false;
+                point = g.cells[row, col].position;
+                return true;
             }
             string name = string.Join(" ", words);
             foreach (KeyValuePair<string, Collider2D> c in Clickables())
@@ -292,6 +290,8 @@ namespace UnityEngine {
                     continue;
                 List<int> xs = tiles.Select(t => (int)System.Math.Round(t.position.x * 100)).Distinct().OrderBy(x => x).ToList();
                 List<int> ys = tiles.Select(t => (int)System.Math.Round(t.position.y * 100)).Distinct().OrderByDescending(y => y).ToList();
+                if (xs.Count * ys.Count != tiles.Count)
+                    continue;
                 var g = new Grid { letter = ((char)('A' + grids.Count)).ToString(), label = Path(parent), cells = new Transform[ys.Count, xs.Count] };
                 foreach (Transform t in tiles)
                     g.cells[ys.IndexOf((int)System.Math.Round(t.position.y * 100)), xs.IndexOf((int)System.Math.Round(t.position.x * 100))] = t;
