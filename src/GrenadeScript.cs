@@ -23,7 +23,7 @@ public class GrenadeScript : ItemClass
         }
         for (int s = 0; s < surrounding.Length; s++)
         {
-            if (surrounding[s].covered)
+            if (surrounding[s].covered && !surrounding[s].smoked)
             {
                 toUncover[pos] = surrounding[s];
                 pos++;
@@ -84,7 +84,7 @@ public class GrenadeScript : ItemClass
         for (int s = 0; s < surrounding.Length; s++)
         {
             surrounding[s].setBurned(1.0f, false);
-            if (surrounding[s].covered)
+            if (surrounding[s].covered && !surrounding[s].smoked)
             {
                 toUncover[pos] = surrounding[s];
                 pos++;

@@ -154,7 +154,7 @@ namespace UnityEngine {
                     unstarted.Remove(mb);
                     continue;
                 }
-                if (!mb.enabled || !mb.gameObject.activeInHierarchy || !mb.gameObject.inScene)
+                if (!mb.enabled || !mb.gameObject.activeInHierarchy || !mb.gameObject.inScene || pendingDestroy.Contains(mb))
                     continue;
                 unstarted.Remove(mb);
                 mb.started = true;
