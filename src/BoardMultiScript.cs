@@ -63,7 +63,7 @@ public class BoardMultiScript : MonoBehaviour {
 	}
 
 	public void checkClear() {
-		if(tileHandler.tilesToUncover == 0) {
+		if(tileHandler.tilesToUncover == 0 && tileHandler.playing) {
 			boardClear();
 		}
 	}

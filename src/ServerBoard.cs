@@ -51,7 +51,7 @@ public class ServerBoard : MonoBehaviour {
 	}
 
     public void checkClear() {  
-        if (tileHandler.tilesToUncover == 0) {
+        if (tileHandler.tilesToUncover == 0 && tileHandler.playing) {
             boardClear();
         }
     }
@@ -59,6 +59,7 @@ public class ServerBoard : MonoBehaviour {
     public void boardClear() {
         score.boardClear();
         round += 1;
+        tileHandler.playing = false;
         Invoke("initBoardChooser", match.boardClearCountdown);
     }
 
@@ -68,6 +69,7 @@ public class ServerBoard : MonoBehaviour {
 
     public void resetAndGenerate(int id) {
         choosingBoard = false;
+        tileHandler.playing = true;
         Random.seed = match.itemSeed;
         generator.reset();
 
