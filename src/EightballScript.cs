@@ -16,6 +16,10 @@ public class EightballScript : ItemClass
         {
             if(!t.bomb && !t.item)
             {
+                if(t.covered) //a safe cell left to uncover becomes a mine
+                {
+                    t.tileHandler.tilesToUncover--;
+                }
                 t.covered = true;
                 t.bomb = true;
             }

@@ -43,6 +43,9 @@ public class MatchScript : MonoBehaviour {
 		initSelf ();
 		initOpponent ();
 		initItemHandlers ();
+		GameObject weaponRechargeTimeText = (GameObject)Instantiate(infiniteWeaponsPrefab);
+		weaponRechargeTimeText.transform.parent = transform;
+		weaponRechargeTimeText.GetComponent<InfiniteWeaponsScript>().init(localItemHandler);
 		initBoardChooser ();
 		base.GetComponent<FromServer>().init(localBoard, awayBoard);
 		base.GetComponent<PeerToPeer> ().init (localBoard, awayBoard, server);
@@ -111,10 +114,6 @@ public class MatchScript : MonoBehaviour {
 		itemBar.GetComponent<ItemBarScript> ().setItems (itemIDs);
 
 		playerObjects.transform.position = new Vector2(0,0.25f);
-
-		GameObject weaponRechargeTimeText = (GameObject)Instantiate(infiniteWeaponsPrefab);
-		weaponRechargeTimeText.transform.parent = transform;
-		weaponRechargeTimeText.GetComponent<InfiniteWeaponsScript>().init(localItemHandler);
 	}
 
 	private void initOpponent(){

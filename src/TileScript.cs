@@ -154,7 +154,8 @@ public class TileScript : MonoBehaviour {
 
     /// <summary>
     /// Only covered tiles change. Adding a mine raises the remaining-mine counter and removing one
-    /// lowers it, and a tile that is not owned switches to the away-mine sprite.
+    /// lowers it (the cells left to uncover change the other way), and a tile that is not owned
+    /// switches to the away-mine sprite.
     /// </summary>
     public void setBomb(bool bomb) {
         if (!covered)
@@ -163,8 +164,10 @@ public class TileScript : MonoBehaviour {
         if (bomb != this.bomb) {
             if (bomb) {
                 tileHandler.increaseCounter();
+                tileHandler.tilesToUncover--;
             } else {
                 tileHandler.reduceCounter();
+                tileHandler.tilesToUncover++;
             }
 
             if (!owned) {

@@ -101,6 +101,24 @@ public class GameRuleTests {
     }
 
     [Fact]
+    public void ConnectingToAListedServerThatIsGoneFails() {
+        string host = System.IO.Path.Combine(System.Environment.GetEnvironmentVariable("UNITY_MASTER_SERVER_DIR"), "MinefieldVS-1.host");
+        System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(host));
+        System.IO.File.WriteAllLines(host, new[] { "MinefieldVS", "gone", "127.0.0.1", "1" });
+        Play.Menu();
+        Play.Do("click Multi");
+        Assert.Contains("clickable: Single, Multi, Options, Tutorial", Play.Do("click Back"));
+        Play.Do("click Multi");
+        Play.Do("click Connect");
+        for (int i = 0; i < 100 && !PlayerLoop.log.Contains("Unable to connect"); i++) {
+            System.Threading.Thread.Sleep(20);
+            PlayerLoop.Step(TextScreen.frameTime);
+        }
+        System.IO.File.Delete(host);
+        Assert.Contains("Unable to connect", PlayerLoop.log);
+    }
+
+    [Fact]
     public void MultiplayerClientWaitsForSeedsThenShowsTheOpponentAndTheResult() {
         Play.Menu();
         Play.Do("click Multi");

@@ -155,7 +155,7 @@ public class ItemTests {
         MatchScript match = Play.Multi();
         TileHandler away = match.awayBoard.tileHandler;
         string own = Faces(match.localBoard.tileHandler);
-        match.localItemHandler.hadItems[3] = 1;
+        Play.Do("click InfiniteWeapons(Clone)");
         TileScript start = WallStart(away);
 
         Play.Do("key 4");
@@ -163,7 +163,7 @@ public class ItemTests {
         Assert.NotNull(GameObject.Find("WallPlacer(Clone)"));
         Assert.False(start.bomb);
         Play.Do("click B " + (start.boardX - 1) + " " + (start.boardY == 9 ? 8 : start.boardY + 1));
-        Assert.Equal(1, match.localItemHandler.hadItems[3]);
+        Assert.Equal(1000, match.localItemHandler.hadItems[3]);
         Assert.DoesNotContain(Tiles(away), t => t.bomb && t.rend.sprite.name == "M");
         Play.Do("click B " + (start.boardX - 2) + " " + start.boardY);
         for (int i = 0; i < 3; i++) {
@@ -171,7 +171,7 @@ public class ItemTests {
             Assert.True(t.bomb);
             Assert.Equal("M", t.rend.sprite.name);
         }
-        Assert.Equal(0, match.localItemHandler.hadItems[3]);
+        Assert.Equal(999, match.localItemHandler.hadItems[3]);
         Assert.Null(GameObject.Find("WallPlacer(Clone)"));
         Assert.Equal(own, Faces(match.localBoard.tileHandler));
     }
@@ -221,6 +221,7 @@ public class ItemTests {
         string own = Faces(match.localBoard.tileHandler);
         TileScript target = Tiles(away).First(t => t.covered && away.getSurrounding(t.boardX, t.boardY).Any(n => !n.covered));
         match.localItemHandler.hadItems[5] = 1;
+        int left = away.tilesToUncover - away.getSurrounding(target.boardX, target.boardY).Count(t => t.covered && !t.bomb && !t.item);
 
         Play.Do("key 6");
         Play.Do("click B " + Play.Cell(target));
@@ -228,6 +229,7 @@ public class ItemTests {
             Assert.True(t.bomb && t.covered);
             Assert.Equal(t.flagged ? "F" : "#", t.rend.sprite.name);
         });
+        Assert.Equal(left, away.tilesToUncover);
         Assert.Equal(own, Faces(match.localBoard.tileHandler));
         Assert.Equal(0, match.localItemHandler.hadItems[5]);
     }
@@ -239,11 +241,13 @@ public class ItemTests {
         TileHandler own = match.localBoard.tileHandler;
         TileHandler away = match.awayBoard.tileHandler;
         int counter = Counter(Play.Do("screen"), "PlayerObjects");
+        int left = own.tilesToUncover;
 
         TileScript start = WallStart(own);
         Play.FromServer(peer, "receiveItemAction", 3, start.boardX, start.boardY, start.boardX - 2, start.boardY);
         Assert.True(Enumerable.Range(0, 3).All(i => own.tiles[start.boardY, start.boardX - i].bomb));
         Assert.Equal(counter + 3, Counter(Play.Do("screen"), "PlayerObjects"));
+        Assert.Equal(left - 3, own.tilesToUncover);
 
         TileScript smoke = Tiles(own).First(t => t.boardX > 0 && t.boardY > 0 && t.boardX < 9 && t.boardY < 9 && !t.covered);
         Play.FromServer(peer, "receiveItemAction", 4, smoke.boardX, smoke.boardY, smoke.boardX, smoke.boardY);

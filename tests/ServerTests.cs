@@ -150,6 +150,23 @@ public class ServerTests : IDisposable {
     }
 
     [Fact]
+    public void AClearedBoardCountsItsBonusAndOpensTheNextChoice() {
+        one.Call("boardChosen", 0);
+        Pump(() => two.Received("boardChosen").Length == 1);
+        foreach (TileScript t in match.boardPeer1.tileHandler.tiles.Cast<TileScript>().Where(t => t.covered && !t.bomb).ToArray())
+            one.Call("receiveLMB", t.boardX, t.boardY);
+        Pump(() => match.boardPeer1.round == 2);
+        Assert.True(match.boardPeer1.score.getScore() > 100);
+        one.Call("boardChosen", 1);
+        Settle();
+        Assert.Single(two.Received("boardChosen"));
+        PlayerLoop.Run(5, 0.5f);
+        one.Call("boardChosen", 1);
+        Pump(() => two.Received("boardChosen").Length == 2);
+        Assert.Equal(3, one.Received("receiveBoardSeeds").Length);
+    }
+
+    [Fact]
     public void AcceptsAnItemOnlyWhenThePlayerHasItAndItHasCooledDown() {
         one.Call("boardChosen", 0);
         two.Call("boardChosen", 1);
