@@ -43,7 +43,7 @@ static class Play {
 
     /// <summary>Delivers an RPC from the server to a script, as the network does.</summary>
     public static void FromServer(MonoBehaviour target, string rpc, params object[] args) {
-        var info = new NetworkMessageInfo { sender = server, networkView = target.GetComponent<NetworkView>() };
+        var info = new NetworkMessageInfo { sender = server };
         target.GetType().GetMethod(rpc, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(target, args.Concat(new object[] { info }).ToArray());
     }
 

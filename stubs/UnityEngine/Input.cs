@@ -12,7 +12,7 @@ namespace UnityEngine {
 
     public static class Input {
         /// <summary>Where the mouse points, in world units.</summary>
-        public static Vector2 mouseWorldPosition;
+        internal static Vector2 mouseWorldPosition;
         internal static readonly bool[] buttonsDown = new bool[3];
         internal static readonly HashSet<string> keysHeld = new HashSet<string>();
 
@@ -20,12 +20,12 @@ namespace UnityEngine {
 
         /// <summary>The button is pressed in the frame after the next: a mouse first comes over
         /// what it clicks.</summary>
-        public static void PressMouseButton(int button) {
+        internal static void PressMouseButton(int button) {
             pendingButton = button;
         }
 
         /// <summary>The key ("escape", "1", ...) is held in the next frame.</summary>
-        public static void HoldKey(string key) {
+        internal static void HoldKey(string key) {
             keysHeld.Add(key.ToLowerInvariant());
         }
 

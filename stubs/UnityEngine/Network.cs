@@ -59,7 +59,6 @@ namespace UnityEngine {
 
     public struct NetworkMessageInfo {
         public NetworkPlayer sender { get; internal set; }
-        public NetworkView networkView { get; internal set; }
     }
 
     public class NetworkView : Behaviour {
@@ -75,9 +74,6 @@ namespace UnityEngine {
     }
 
     public class HostData {
-        public string gameType;
-        public string gameName;
-        public string comment;
         public string[] ip;
         public int port;
     }
@@ -341,7 +337,7 @@ namespace UnityEngine {
                 var args = new object[ps.Length];
                 for (int i = 0; i < ps.Length; i++) {
                     if (ps[i].ParameterType == typeof(NetworkMessageInfo))
-                        args[i] = new NetworkMessageInfo { sender = new NetworkPlayer(sender), networkView = target };
+                        args[i] = new NetworkMessageInfo { sender = new NetworkPlayer(sender) };
                     else
                         args[i] = Decode(values[i]);
                 }
@@ -374,8 +370,7 @@ namespace UnityEngine {
 
     public enum MasterServerEvent {
         RegistrationFailedNoServer,
-        RegistrationSucceeded,
-        HostListReceived
+        RegistrationSucceeded
     }
 
     /// <summary>
@@ -423,7 +418,7 @@ namespace UnityEngine {
                         continue;
                     }
                     if (lines.Length == 4 && lines[0] == gameTypeName)
-                        list.Add(new HostData { gameType = lines[0], gameName = lines[1], ip = new[] { lines[2] }, port = int.Parse(lines[3], CultureInfo.InvariantCulture) });
+                        list.Add(new HostData { ip = new[] { lines[2] }, port = int.Parse(lines[3], CultureInfo.InvariantCulture) });
                 }
             hostList = list.ToArray();
         }

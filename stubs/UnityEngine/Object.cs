@@ -288,21 +288,12 @@ namespace UnityEngine {
 
         public int childCount { get { return children.Count; } }
 
-        /// <summary>A direct child by name, active or not; "a/b" walks down.</summary>
+        /// <summary>A direct child by name, active or not.</summary>
         public Transform Find(string n) {
-            Transform t = this;
-            foreach (string part in n.Split('/')) {
-                Transform found = null;
-                foreach (Transform c in t.children)
-                    if (c.name == part) {
-                        found = c;
-                        break;
-                    }
-                if (found == null)
-                    return null;
-                t = found;
-            }
-            return t;
+            foreach (Transform c in children)
+                if (c.name == n)
+                    return c;
+            return null;
         }
 
         public void Rotate(Vector3 eulers) {

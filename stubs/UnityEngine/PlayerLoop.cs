@@ -27,7 +27,6 @@ namespace UnityEngine {
         static double clock;
         static Collider2D mouseOver;
 
-        public static int frameCount { get; private set; }
         /// <summary>Every line that Debug.Log and the loop wrote, errors included.</summary>
         public static readonly List<string> log = new List<string>();
         /// <summary>Where log lines are echoed as they come (the programs' console).</summary>
@@ -42,7 +41,6 @@ namespace UnityEngine {
             invokes.Clear();
             log.Clear();
             clock = 0;
-            frameCount = 0;
             Time.time = 0;
             Time.deltaTime = 0;
             mouseOver = null;
@@ -70,7 +68,6 @@ namespace UnityEngine {
         }
 
         public static void Step(float deltaTime) {
-            frameCount++;
             clock += deltaTime;
             Time.deltaTime = deltaTime;
             Time.time = (float)clock;
