@@ -102,7 +102,7 @@ public class GameRuleTests {
 
     [Fact]
     public void ConnectingToAListedServerThatIsGoneFails() {
-        string host = System.IO.Path.Combine(System.Environment.GetEnvironmentVariable("UNITY_MASTER_SERVER_DIR"), "MinefieldVS-1.host");
+        string host = System.IO.Path.Combine(Play.masterServer, "MinefieldVS-1.host");
         System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(host));
         System.IO.File.WriteAllLines(host, new[] { "MinefieldVS", "gone", "127.0.0.1", "1" });
         Play.Menu();

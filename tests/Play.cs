@@ -7,8 +7,12 @@ using Xunit;
 
 /// <summary>Runs the programs' scenes on the simulated clock and reads them back.</summary>
 static class Play {
-    static Play() {
-        System.Environment.SetEnvironmentVariable("UNITY_MASTER_SERVER_DIR", System.IO.Path.Combine(System.IO.Path.GetTempPath(), "minefield-tests-" + System.Guid.NewGuid().ToString("N")));
+    /// <summary>The master server's folder for the tests of this process.</summary>
+    public static readonly string masterServer = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "minefield-tests-" + System.Guid.NewGuid().ToString("N"));
+
+    [System.Runtime.CompilerServices.ModuleInitializer]
+    internal static void UseOwnMasterServer() {
+        System.Environment.SetEnvironmentVariable("UNITY_MASTER_SERVER_DIR", masterServer);
     }
 
     public static void Menu(int seed = 1) {
