@@ -255,27 +255,31 @@ namespace UnityEngine {
 
         // An RPC line: "rpc", view id, method, sender, route ("server", "others" or "to:N"), then
         // the arguments as i:, f:, b: or s: values.
+        static string Line(int view, string name, int sender, string route, string[] values) {
+            var fields = new List<string> { "rpc", view.ToString(CultureInfo.InvariantCulture), name, sender.ToString(CultureInfo.InvariantCulture), route };
+            fields.AddRange(values);
+            return string.Join("\t", fields);
+        }
+
         internal static void Send(int view, string name, string route, object[] args) {
             string[] values = new string[args.Length];
             for (int i = 0; i < args.Length; i++)
                 values[i] = Encode(args[i]);
-            string tail = name + "\t{0}\t" + route + (values.Length > 0 ? "\t" + string.Join("\t", values) : "");
-            if (isServer) {
-                Route(view, string.Format(tail, 0), 0, route, values);
-            } else if (connected) {
-                Write(server, "rpc\t" + view + "\t" + string.Format(tail, -1));
-            } else {
+            if (isServer)
+                Route(view, name, 0, route, values);
+            else if (connected)
+                Write(server, Line(view, name, -1, route, values));
+            else
                 Debug.LogError("Can't send RPC function since no connection was started");
-            }
         }
 
-        static void Route(int view, string tail, int sender, string route, string[] values) {
-            string line = "rpc\t" + view + "\t" + tail;
+        static void Route(int view, string name, int sender, string route, string[] values) {
+            string line = Line(view, name, sender, route, values);
             if (route == "server") {
-                Execute(view, tail.Split('\t')[0], sender, values);
+                Execute(view, name, sender, values);
             } else if (route == "others") {
                 if (sender != 0)
-                    Execute(view, tail.Split('\t')[0], sender, values);
+                    Execute(view, name, sender, values);
                 foreach (Peer p in clients.Values)
                     if (p.index != sender)
                         Write(p, line);
@@ -283,7 +287,7 @@ namespace UnityEngine {
                 int target = int.Parse(route.Substring(3), CultureInfo.InvariantCulture);
                 Peer p;
                 if (target == 0)
-                    Execute(view, tail.Split('\t')[0], sender, values);
+                    Execute(view, name, sender, values);
                 else if (clients.TryGetValue(target, out p))
                     Write(p, line);
                 else
@@ -304,8 +308,7 @@ namespace UnityEngine {
                 string[] values = new string[parts.Length - 5];
                 System.Array.Copy(parts, 5, values, 0, values.Length);
                 if (isServer) {
-                    parts[3] = peer.index.ToString(CultureInfo.InvariantCulture);
-                    Route(view, string.Join("\t", parts, 2, parts.Length - 2), peer.index, parts[4], values);
+                    Route(view, parts[2], peer.index, parts[4], values);
                 } else {
                     Execute(view, parts[2], int.Parse(parts[3], CultureInfo.InvariantCulture), values);
                 }

@@ -117,7 +117,7 @@ namespace UnityEngine {
 
         /// <summary>The collider the mouse messages go to: nearest the camera (smallest z), and
         /// of equal ones the last made.</summary>
-        internal static Collider2D TopmostAt(Vector2 point) {
+        static Collider2D TopmostAt(Vector2 point) {
             Collider2D top = null;
             foreach (Collider2D c in Colliders()) {
                 if (!c.Contains(point))
