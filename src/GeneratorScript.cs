@@ -124,13 +124,13 @@ public class GeneratorScript : MonoBehaviour
                 bool placed = false;
                 while(!placed)
                 {
-                    int randX = Random.Range(0, 9);
+                    int randX = Random.Range(0, 10);
 
                     if(randX == 10)
                     {
                         randX = 9;
                     }
-                    int randY = Random.Range(0, 9);
+                    int randY = Random.Range(0, 10);
                     if(randY == 10)
                     {
                         randY = 9;
@@ -202,14 +202,14 @@ public class GeneratorScript : MonoBehaviour
                     bool fitsRule = false;
                     if(defensive)
                     {
-                        if(defensiveItems > maxDefensiveItems)
+                        if(defensiveItems >= maxDefensiveItems)
                         {
                             fitsRule = true;
                         }
                     }
                     else
                     {
-                        if(offensiveItems > maxOffensiveItems)
+                        if(offensiveItems >= maxOffensiveItems)
                         {
                             fitsRule = true;
                         }

@@ -65,6 +65,8 @@ public class ItemHandlerScript : MonoBehaviour
 
     public void useAwayItem(int item, int boardX, int boardY, int aux1, int aux2, bool visuals)
     {
+		int heldItem = itemChosen;
+		ItemClass heldScript = heldItemScript;
 		itemChosen = item;
 		GameObject heldItemObject = (GameObject)Instantiate(heldItemPrefabs[itemChosen]);
 		heldItemObject.transform.parent = transform;
@@ -90,7 +92,9 @@ public class ItemHandlerScript : MonoBehaviour
 			}
 		}
 		useUpItem(false); //the cooldown and the count are the user's, not shown here
-		itemChosen = -1;
+		Destroy(heldItemObject);
+		itemChosen = heldItem;
+		heldItemScript = heldScript;
 	}
 
 	private void Update()

@@ -156,13 +156,13 @@ public class MatchScript : MonoBehaviour {
 	public void startCountdown(bool owned){
 		GameObject countdownObject = (GameObject) Instantiate (counterPrefab);
 		if (owned) {
-			countdownObject.transform.parent = localBoard.transform;
+			countdownObject.transform.parent = transform;
 			countdownObject.transform.position = new Vector2 (0.28f, -1.57f);
 			countdownObject.name = "OwnCountdown";
 		}
 		else {
 			countdownObject.transform.position = new Vector2 (2.9f, -1.7f);
-			countdownObject.transform.parent = awayBoard.transform.parent;
+			countdownObject.transform.parent = transform;
 			countdownObject.name = "EnemyCountdown";
 			Invoke ("enemyChoosingBoard", (float) boardClearCountdown);
 		}

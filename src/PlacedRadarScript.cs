@@ -32,7 +32,7 @@ public class PlacedRadarScript : MonoBehaviour
 	{
 		for (int i = 0; i < tiles.Length; i++) {
 			TileScript tile = tiles[i];
-			if (tile.boardX == boardX && tile.boardY == boardY && radarMines[i] != null) {
+			if (tile.boardX == boardX && tile.boardY == boardY && radarMines[i] == null) {
 				createRadarMine(i);
 				break;
 			}

@@ -128,10 +128,10 @@ public class ScoreVisuals : MonoBehaviour {
             }
             else if (i < digitsVisible) {
                 float tempNum = Mathf.Pow(10, i);
-                if (count < tempNum) {
+                while (count < tempNum && i < digitsVisible) {
                     digitsParent.transform.position = new Vector2(digitsParent.transform.position.x - 0.265f, transform.position.y);
                     minusObject.transform.position = new Vector2(minusObject.transform.position.x + 0.5f, minusObject.transform.position.y);
-                    digits[i].color = new Color(1, 1, 1, 0);
+                    digits[digitsVisible - 1].color = new Color(1, 1, 1, 0);
                     digitsVisible--;
                 }
             }

@@ -155,7 +155,7 @@ public class TileScript : MonoBehaviour {
     /// <summary>
     /// Only covered tiles change. Adding a mine raises the remaining-mine counter and removing one
     /// lowers it (the cells left to uncover change the other way), and a tile that is not owned
-    /// switches to the away-mine sprite.
+    /// switches to the away-mine sprite when it gets a mine.
     /// </summary>
     public void setBomb(bool bomb) {
         if (!covered)
@@ -170,7 +170,7 @@ public class TileScript : MonoBehaviour {
                 tileHandler.tilesToUncover++;
             }
 
-            if (!owned) {
+            if (!owned && bomb) {
                 showAwayMine();
             }
 

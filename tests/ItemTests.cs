@@ -265,6 +265,7 @@ public class ItemTests {
         Transform awayRadar = away.itemHandler.transform.Find("AwayRadar1");
         Assert.NotNull(awayRadar);
         Play.Do("wait 1.5");
+        Assert.DoesNotContain(away.itemHandler.transform.Cast<Transform>(), c => c.GetComponent<ItemClass>() != null);
         Assert.Equal(new int[6], match.localItemHandler.hadItems);
         Assert.DoesNotContain("ItemCooldown", Play.Do("screen"));
         Assert.DoesNotContain(Play.Errors(), e => !e.Contains("no connection was started"));
