@@ -14,7 +14,7 @@ public class BootScript : ItemClass
     {
         if (tile.bomb)
         {
-            tile.flag(false);
+            tile.flag(true);
         }
         else
         {

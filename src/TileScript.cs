@@ -92,8 +92,8 @@ public class TileScript : MonoBehaviour {
     }
 	
     /// <summary>
-    /// remote is true for a move that came from the peer, so it is shown on the board but not
-    /// echoed back to the server.
+    /// remote is true for a flag that reaches the server another way (the peer's move, or the item
+    /// action of a Boot), so it is shown on the board but not sent to the server.
     /// </summary>
     public virtual void flag(bool remote) {
         if (flagged) {

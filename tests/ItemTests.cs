@@ -48,6 +48,26 @@ public class ItemTests {
     }
 
     [Fact]
+    public void BootOnAMineInMultiplayerIsOneFlagSentAsTheItemAlone() {
+        MatchScript match = Play.Multi();
+        TileScript mine = Tiles(match.localBoard.tileHandler).First(t => t.bomb && NextToUncovered(t));
+        TileScript awayMine = Tiles(match.awayBoard.tileHandler).First(t => t.bomb && t.covered);
+        int awayCounter = Counter(Play.Do("screen"), "EnemyObjects");
+        match.localItemHandler.hadItems[0] = 1;
+        // With no connection each send to the server logs an error, so the errors count the sends.
+        int sends = Play.Errors().Length;
+
+        Play.Do("key 1");
+        Play.Do("click A " + Play.Cell(mine));
+        Assert.True(mine.flagged);
+        Assert.Equal(sends + 1, Play.Errors().Length);
+        Play.FromServer(match.GetComponent<PeerToPeer>(), "receiveItemAction", 0, awayMine.boardX, awayMine.boardY, 0, 0);
+        Assert.True(awayMine.flagged);
+        Assert.Equal(awayCounter - 1, Counter(Play.Do("screen"), "EnemyObjects"));
+        Assert.Equal(sends + 1, Play.Errors().Length);
+    }
+
+    [Fact]
     public void RadarSweepShowsTheMinesAroundIt() {
         MatchScript match = Play.Single(3);
         ItemLogic logic = match.localItemHandler.itemLogic;
