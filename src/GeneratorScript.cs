@@ -23,7 +23,7 @@ public class GeneratorScript : MonoBehaviour
         int totalTiles = th.boardWidth * th.boardHeight;
         int maxTiles = (int)((totalTiles * 0.85) - th.bombs);
         int minTiles = (int)((totalTiles * 0.65) - th.bombs);
-        int pog = 0;
+        int attempts = 0;
 
         int seed = (int)(Random.value * 9999999);
         reset();
@@ -36,8 +36,8 @@ public class GeneratorScript : MonoBehaviour
             seed = (int)(Random.value * 9999999);
             pos = generateWithOrigin(seed, false, false);
             th.tiles[(int)pos.y, (int)pos.x].uncover();
-            pog ++;
-            if(pog == 10)
+            attempts ++;
+            if(attempts == 10)
             {
                 break;
             }
@@ -199,23 +199,23 @@ public class GeneratorScript : MonoBehaviour
                         defensive = true;
                     }
 
-                    bool fitsRule = false;
+                    bool capReached = false;
                     if(defensive)
                     {
                         if(defensiveItems >= maxDefensiveItems)
                         {
-                            fitsRule = true;
+                            capReached = true;
                         }
                     }
                     else
                     {
                         if(offensiveItems >= maxOffensiveItems)
                         {
-                            fitsRule = true;
+                            capReached = true;
                         }
                     }
 
-                    if(!fitsRule)
+                    if(!capReached)
                     {
                         if(th.itemsOnBoard[i] < maxItemTypes[i])
                         {

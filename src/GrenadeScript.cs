@@ -92,7 +92,7 @@ public class GrenadeScript : ItemClass
         }
         
         tile.tileHandler.exploder.explodeCross(tile.transform.position); //causes a cross type explosion
-        if (debombed != null) //iterates through all debotmed mines and updates neighbouring numbers
+        if (debombed != null) //iterates through all debombed mines and updates neighbouring numbers
         {
             for (int d = 0; d < debombed.Length; d ++)
             {

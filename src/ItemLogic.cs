@@ -52,16 +52,15 @@ public class ItemLogic : MonoBehaviour
 				index++;
             }
         }
-		int y2;
-		for (y2 = boardX-1; y2 < boardX+2; y2++) {
-			if (y2 >= boardWidth || y2 < 0) {
+		for (x = boardX-1; x < boardX+2; x++) {
+			if (x >= boardWidth || x < 0) {
                 continue;
             }
-			for (x = boardY-2; x < boardY+3; x+=4) {
-				if (x >= boardHeight || x < 0) {
+			for (int y = boardY-2; y < boardY+3; y+=4) {
+				if (y >= boardHeight || y < 0) {
 					continue;
                 }
-				radar[index] = tiles[x,y2];
+				radar[index] = tiles[y,x];
 				index++;
             }
         }

@@ -43,9 +43,9 @@ public class MatchScript : MonoBehaviour {
 		initSelf ();
 		initOpponent ();
 		initItemHandlers ();
-		GameObject weaponRechargeTimeText = (GameObject)Instantiate(infiniteWeaponsPrefab);
-		weaponRechargeTimeText.transform.parent = transform;
-		weaponRechargeTimeText.GetComponent<InfiniteWeaponsScript>().init(localItemHandler);
+		GameObject infiniteWeapons = (GameObject)Instantiate(infiniteWeaponsPrefab);
+		infiniteWeapons.transform.parent = transform;
+		infiniteWeapons.GetComponent<InfiniteWeaponsScript>().init(localItemHandler);
 		initBoardChooser ();
 		base.GetComponent<FromServer>().init(localBoard, awayBoard);
 		base.GetComponent<PeerToPeer> ().init (localBoard, awayBoard, server);
@@ -210,12 +210,12 @@ public class MatchScript : MonoBehaviour {
 		Transform ownCountdown = transform.Find ("OwnCountdown");
 		if (ownCountdown != null)
 			Destroy(ownCountdown.gameObject);
-		ownCountdown = transform.Find ("EnemyCountdown");
-		if (ownCountdown != null)
-			Destroy(ownCountdown.gameObject);	
-		Transform weaponRechargeTime = transform.Find ("InfiniteWeapons(Clone)");
-		if (weaponRechargeTime != null)
-			Destroy(weaponRechargeTime.gameObject);	
+		Transform enemyCountdown = transform.Find ("EnemyCountdown");
+		if (enemyCountdown != null)
+			Destroy(enemyCountdown.gameObject);	
+		Transform infiniteWeapons = transform.Find ("InfiniteWeapons(Clone)");
+		if (infiniteWeapons != null)
+			Destroy(infiniteWeapons.gameObject);	
 	}
 
 	public void stopTimer(){
@@ -254,9 +254,9 @@ public class MatchScript : MonoBehaviour {
 		itemBar.transform.position = new Vector2 (3.6f, -4.35f);
 		playerObjects.transform.position = new Vector2(2.7f,0.25f);
 		initBoardChooser ();
-		GameObject weaponRechargeTimeText = (GameObject)Instantiate(infiniteWeaponsPrefab);
-		weaponRechargeTimeText.transform.parent = transform;
-		weaponRechargeTimeText.GetComponent<InfiniteWeaponsScript>().init(localItemHandler);
+		GameObject infiniteWeapons = (GameObject)Instantiate(infiniteWeaponsPrefab);
+		infiniteWeapons.transform.parent = transform;
+		infiniteWeapons.GetComponent<InfiniteWeaponsScript>().init(localItemHandler);
 		GameObject.Find("StatusText").GetComponent<GUIText>().text = string.Empty;
 		GameObject timer = (GameObject) Instantiate (timerPrefab);
 		timer.transform.parent = transform;

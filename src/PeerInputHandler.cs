@@ -82,10 +82,10 @@ public class PeerInputHandler : MonoBehaviour {
         if (!valid) {
             return;
         }
-        float timeSince = Time.time;
+        float now = Time.time;
         float lastTime = tempItemHandler.lastTimeUsed[item];
         float cooldown = tempItemHandler.itemCooldown[item] / 10;
-        if (timeSince - lastTime < cooldown) {
+        if (now - lastTime < cooldown) {
             return;
         }
 

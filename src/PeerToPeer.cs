@@ -60,13 +60,13 @@ public class PeerToPeer : MonoBehaviour {
             awayRadar = awayBoard.tileHandler.itemHandler.transform.Find("AwayRadar" + i);
             i++;
         }
-        Transform itemDisabled = transform.Find("EnemyObjects").Find("GraphicalElements").Find("Effects");
-        foreach (Transform child in itemDisabled) {
+        Transform effects = transform.Find("EnemyObjects").Find("GraphicalElements").Find("Effects");
+        foreach (Transform child in effects) {
             Destroy(child.gameObject);
         }
-        Transform def = transform.Find("EnemyChoosingBoard");
-        if (def != null) {
-            Destroy(def.gameObject);
+        Transform enemyChoosingBoard = transform.Find("EnemyChoosingBoard");
+        if (enemyChoosingBoard != null) {
+            Destroy(enemyChoosingBoard.gameObject);
         }
         awayBoard.tileHandler.playing = true;
     }

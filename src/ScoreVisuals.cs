@@ -97,24 +97,24 @@ public class ScoreVisuals : MonoBehaviour {
         if (score > 9999) {
             return;
         }
-        bool tempNeg = (score < 0);
+        bool negative = (score < 0);
         int count = Mathf.Abs(score);
 
-        if (tempNeg && !negativeScore) {
+        if (negative && !negativeScore) {
             digitsParent.transform.position = new Vector2(digitsParent.transform.position.x + 0.13f, transform.position.y);
             minusObject.SetActive(true);
             negativeScore = true;
         }
-        else if (!tempNeg && negativeScore) {
+        else if (!negative && negativeScore) {
             digitsParent.transform.position = new Vector2(digitsParent.transform.position.x - 0.13f, transform.position.y);
             minusObject.SetActive(false);
             negativeScore = false;
         }
 
-        int ones1 = count % 10;
-        int tens1 = (count / 10) % 10;
-        int hundreds1 = (count / 100) % 10;
-        int thousands1 = (count / 1000) % 10;
+        int ones = count % 10;
+        int tens = (count / 10) % 10;
+        int hundreds = (count / 100) % 10;
+        int thousands = (count / 1000) % 10;
         
         for (int i = 1; i < 4; i++) {
             if (i >= digitsVisible) {
@@ -136,10 +136,10 @@ public class ScoreVisuals : MonoBehaviour {
                 }
             }
         }
-        digit1.sprite = sprites[ones1];
-        digit2.sprite = sprites[tens1];
-        digit3.sprite = sprites[hundreds1];
-        digit4.sprite = sprites[thousands1];
+        digit1.sprite = sprites[ones];
+        digit2.sprite = sprites[tens];
+        digit3.sprite = sprites[hundreds];
+        digit4.sprite = sprites[thousands];
     }
 
     public void updateAwayScore(int newScore, int oldScore) {

@@ -108,11 +108,11 @@ public class SeedStorage : MonoBehaviour {
     }
     
     public int getRandomSeed() {
-        int tempInt = Random.Range(0, seeds.Length);
-        if (tempInt == seeds.Length) {
-            tempInt--;
+        int index = Random.Range(0, seeds.Length);
+        if (index == seeds.Length) {
+            index--;
         }
-        return seeds[tempInt];
+        return seeds[index];
     }
 
     public int[] getChoiceSeeds() {

@@ -81,12 +81,12 @@ public class ServerMatch : MonoBehaviour {
         itemObject.transform.parent = transform;
 
         //board peer 2
-        peer1Holder = new GameObject();
-        peer1Holder.name = "Peer2Objects";
-        peer1Holder.transform.parent = transform;
+        GameObject peer2Holder = new GameObject();
+        peer2Holder.name = "Peer2Objects";
+        peer2Holder.transform.parent = transform;
 
         boardObject = Instantiate(boardPrefab) as GameObject;
-        boardObject.transform.parent = peer1Holder.transform;
+        boardObject.transform.parent = peer2Holder.transform;
         boardPeer2 = boardObject.GetComponent<ServerBoard>();
         boardPeer2.init(true, this);
 

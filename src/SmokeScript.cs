@@ -17,16 +17,16 @@ public class SmokeScript : MonoBehaviour
         smoke2.color = new Color(1, 1, 1, 0);
         smoke3.color = new Color(1, 1, 1, 0);
 		Transform sibling = transform.parent.Find("Smoke1");
-		int sr = 1;
+		int index = 1;
 		while (sibling != null) {
-			sr++;
-			sibling = transform.parent.Find("Smoke"+sr);
+			index++;
+			sibling = transform.parent.Find("Smoke"+index);
 		}
-		gameObject.name = "Smoke"+sr;
-		sr--;
-		smoke1.sortingOrder = 1 + (sr*3);
-		smoke2.sortingOrder = 2 + (sr*3);
-		smoke3.sortingOrder = 3 + (sr*3);
+		gameObject.name = "Smoke"+index;
+		index--;
+		smoke1.sortingOrder = 1 + (index*3);
+		smoke2.sortingOrder = 2 + (index*3);
+		smoke3.sortingOrder = 3 + (index*3);
 		Invoke("fadeOut", 5f);
     }
 
