@@ -47,8 +47,8 @@ public class MatchScript : MonoBehaviour {
 		infiniteWeapons.transform.parent = transform;
 		infiniteWeapons.GetComponent<InfiniteWeaponsScript>().init(localItemHandler);
 		initBoardChooser ();
-		base.GetComponent<FromServer>().init(localBoard, awayBoard);
-		base.GetComponent<PeerToPeer> ().init (localBoard, awayBoard, server);
+		GetComponent<FromServer>().init(localBoard, awayBoard);
+		GetComponent<PeerToPeer> ().init (localBoard, awayBoard, server);
 		GameObject.Find("StatusText").GetComponent<GUIText>().text = string.Empty;
 		GameObject timer = (GameObject) Instantiate (timerPrefab);
 		timer.transform.parent = transform;
@@ -164,7 +164,7 @@ public class MatchScript : MonoBehaviour {
 			countdownObject.transform.position = new Vector2 (2.9f, -1.7f);
 			countdownObject.transform.parent = transform;
 			countdownObject.name = "EnemyCountdown";
-			Invoke ("enemyChoosingBoard", (float) boardClearCountdown);
+			Invoke ("enemyChoosingBoard", boardClearCountdown);
 		}
 		countdownObject.GetComponent<DigitalCounter> ().runCountdown (boardClearCountdown);
 	}
@@ -275,19 +275,19 @@ public class MatchScript : MonoBehaviour {
 		letterV.GetComponent<SpriteRenderer>().sortingOrder=1;
 		letterV.transform.position = new Vector2(0.05f,-0.15f);
 		letterV.transform.parent = graphicalElements.transform;
-		letterV.name=("LetterV");
+		letterV.name="LetterV";
 		GameObject letterS = new GameObject();
 		letterS.AddComponent<SpriteRenderer>();
 		letterS.GetComponent<SpriteRenderer>().sprite=letterSprites[1];
 		letterS.GetComponent<SpriteRenderer>().sortingOrder=1;
 		letterS.transform.position = new Vector2(0.05f,-2.75f);
 		letterS.transform.parent = graphicalElements.transform;
-		letterS.name=("LetterS");        
+		letterS.name="LetterS";        
 	}
 	
 	private bool gotBoardSeeds() {
 		for (int i = 0; i < 4; i ++) {
-			if (!(boardSeeds[i] == 0))
+			if (boardSeeds[i] != 0)
 				return true;
 		}
 		return false;

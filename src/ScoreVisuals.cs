@@ -97,7 +97,7 @@ public class ScoreVisuals : MonoBehaviour {
         if (score > 9999) {
             return;
         }
-        bool negative = (score < 0);
+        bool negative = score < 0;
         int count = Mathf.Abs(score);
 
         if (negative && !negativeScore) {

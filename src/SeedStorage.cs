@@ -116,7 +116,6 @@ public class SeedStorage : MonoBehaviour {
     }
 
     public int[] getChoiceSeeds() {
-        int[] tempArray = new int[]{getRandomSeed(), getRandomSeed(), getRandomSeed(), getRandomSeed()};
-        return tempArray;
+        return new int[]{getRandomSeed(), getRandomSeed(), getRandomSeed(), getRandomSeed()};
     }
 }

@@ -32,8 +32,7 @@ public class ServerBoard : MonoBehaviour {
         tiles = new GameObject[boardHeight, boardWidth];   
         for (int y = 0; y < boardHeight; y++) {
             for (int x = 0; x < boardWidth; x++) {
-                float tempBoardWidth = y * tileSize;
-                Vector3 pos = new Vector2(tempBoardWidth + transform.position.x, -x * tileSize + transform.position.y);
+                Vector3 pos = new Vector2(y * tileSize + transform.position.x, -x * tileSize + transform.position.y);
                 GameObject tempTile = Instantiate(tilePrefab, pos, Quaternion.identity) as GameObject;
                 tempTile.transform.parent = tileHolder.transform;
                 ServerTile tempScript = tempTile.GetComponent<ServerTile>();
