@@ -29,7 +29,7 @@ public class BootScript : ItemClass
 
     public override void finalizeLocalUse(TileScript tile)
     {
-        itemHandler.finalizeItem(0, tile.boardX, tile.boardY, 0, 0);
+        itemHandler.finalizeItem((int)ItemHandlerScript.Items.Boot, tile.boardX, tile.boardY, 0, 0);
     }
 
     public override void cancel()

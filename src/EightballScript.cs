@@ -59,7 +59,7 @@ public class EightballScript : ItemClass
 
     public override void finalizeLocalUse(TileScript tile)
     {
-        itemHandler.finalizeItem(5, tile.boardX, tile.boardY, 0, 0);
+        itemHandler.finalizeItem((int)ItemHandlerScript.Items.Ball, tile.boardX, tile.boardY, 0, 0);
     }
 
     public override void cancel()

@@ -119,7 +119,7 @@ public class GrenadeScript : ItemClass
 
     public override void finalizeLocalUse(TileScript tile)
     {
-        itemHandler.finalizeItem(2, tile.boardX, tile.boardY, 0, 0);
+        itemHandler.finalizeItem((int)ItemHandlerScript.Items.Grenade, tile.boardX, tile.boardY, 0, 0);
     }
 
     public override void cancel()

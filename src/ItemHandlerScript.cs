@@ -72,9 +72,9 @@ public class ItemHandlerScript : MonoBehaviour
 		heldItemObject.transform.parent = transform;
 		heldItemScript = heldItemObject.GetComponent<ItemClass>();
 		heldItemScript.initLogicOnly(itemLogic);
-		if (item == 3) {
+		if (item == (int)Items.Wall) {
 			((WallScript)heldItemScript).setStartTile(itemLogic.awayTH.tiles[aux2,aux1]);
-		} else if (item == 4) {
+		} else if (item == (int)Items.Smoke) {
 			((SmokeGrenadeScript)heldItemScript).setTiles(itemLogic.awayTH, boardX, boardY);
 		}
 		bool offensive = itemIsOffensive();
@@ -87,7 +87,7 @@ public class ItemHandlerScript : MonoBehaviour
 		heldItemScript.handleTileLogic(tile);
 		if (visuals) {
 			heldItemScript.handleVisuals(tile);
-			if (item == 5) {
+			if (item == (int)Items.Ball) {
 				((EightballScript)heldItemScript).updateTileDigits(tile);
 			}
 		}

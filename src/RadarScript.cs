@@ -38,7 +38,7 @@ public class RadarScript : ItemClass
 
     public override void finalizeLocalUse(TileScript tile)
     {
-        itemHandler.finalizeItem(1, tile.boardX, tile.boardY, 0, 0);
+        itemHandler.finalizeItem((int)ItemHandlerScript.Items.Radar, tile.boardX, tile.boardY, 0, 0);
     }
 
     public override void cancel()

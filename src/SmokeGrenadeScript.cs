@@ -63,7 +63,7 @@ public class SmokeGrenadeScript : ItemClass
 
     public override void finalizeLocalUse(TileScript tile)
     {
-        itemHandler.finalizeItem(4, smokeDeployer.posX, smokeDeployer.posY, mineX, mineY);
+        itemHandler.finalizeItem((int)ItemHandlerScript.Items.Smoke, smokeDeployer.posX, smokeDeployer.posY, mineX, mineY);
     }
 
     /*---Cancel---*/

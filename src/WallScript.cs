@@ -80,7 +80,7 @@ public class WallScript : ItemClass
 
     public override void finalizeLocalUse(TileScript tile)
     {
-        itemHandler.finalizeItem(3, startTile.boardX, startTile.boardY, tile.boardX, tile.boardY);
+        itemHandler.finalizeItem((int)ItemHandlerScript.Items.Wall, startTile.boardX, startTile.boardY, tile.boardX, tile.boardY);
     }
 
     public override void cancel()
